@@ -110,7 +110,7 @@ namespace PptxToPdfConverter
             string LOGPATH = Path.Combine(Environment.CurrentDirectory.ToString(), "Logs");
             DirectoryInfo dirInfo = new DirectoryInfo(LOGPATH);
 
-            string LOGFILE = LOGPATH + @"\Log_" + DateTime.Today.ToString("yyyyMMdd") + ".log";
+            string LOGFILE = Path.Combine(LOGPATH, "Log_" + DateTime.Today.ToString("yyyyMMdd") + ".log");
             FileInfo fileInfo = new FileInfo(LOGFILE);
 
             string msgValue;
