@@ -107,7 +107,7 @@ namespace PptxToPdfConverter
         // 로그 파일 생성(실행위치 폴더안에 Logs폴더를 만든다)
         public static void Log(string str)
         {
-            string LOGPATH = Path.Combine(Environment.CurrentDirectory.ToString(), "Logs");
+            string LOGPATH = Path.Combine(Environment.CurrentDirectory, "Logs");
             DirectoryInfo dirInfo = new DirectoryInfo(LOGPATH);
 
             string LOGFILE = Path.Combine(LOGPATH, "Log_" + DateTime.Today.ToString("yyyyMMdd") + ".log");
